@@ -80,7 +80,7 @@ namespace IXVEVO.CommonTools.CSI
 
         public override string ToString()
         {
-            return EventType + ": " + ReturnStatus + " " + Message + "\r\n";
+            return (EventType + ": " + ReturnStatus + " " + Message).TrimEnd() + "\r\n";
         }
     }
 }

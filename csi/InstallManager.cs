@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml.Serialization;
 using IXVEVO.CommonTypes.CSI;
 using IXVEVO.CommonTools.CSI;
+using IXVEVO.Stubs.CSI;
 
 namespace IXVEVO.InstallManager.CSI
 {
@@ -31,6 +33,14 @@ namespace IXVEVO.InstallManager.CSI
         private bool m_isReLaunch;
         private bool m_isUninstall;
         private bool m_isUpgrade;
+        private long m_dataTransfered;
+        private volatile int m_prepareToInstallPercent;
+        private volatile int m_installPercent;
+        private volatile int m_uninstallPercent;
+        private volatile int m_pnpPercent;
+        private volatile bool m_isPnPSuppressed;
+        private UsbBusStandIn m_usbBus;
+        private string m_pnpDevice;
 
         //
         // Constructor: the media folder holds Product.xml and the features' folders,
@@ -147,26 +157,124 @@ namespace IXVEVO.InstallManager.CSI
         public event EventHandler InstallComplete;
         public event EventHandler UninstallComplete;
 
-        public ReturnStatusType PrepareToInstall(bool runAsync) { throw new NotSupportedException(); }
-        public ReturnStatusType Install(bool runAsync, List<CustomerVisibleFeature> features) { throw new NotSupportedException(); }
-        public ReturnStatusType Uninstall(bool runAsync) { throw new NotSupportedException(); }
-        public long DataTransfered { get { throw new NotSupportedException(); } }
-        public int PrepareToInstallPercentComplete { get { throw new NotSupportedException(); } }
-        public int InstallPercentComplete { get { throw new NotSupportedException(); } }
-        public int UninstallPercentComplete { get { throw new NotSupportedException(); } }
+        public ReturnStatusType PrepareToInstall(bool runAsync)
+        {
+            return RunStep(runAsync, StatusEventType.PREPARE_TO_INSTALL, () =>
+            {
+                CopyFeatures(RequireSelection(m_featuresSelected), m_mediaFolder, m_stagingFolder, StatusEventType.PREPARE_TO_INSTALL, percent => m_prepareToInstallPercent = percent);
+                return ReturnStatusType.FinishedSuccess;
+            });
+        }
+
+        // features null: the selected features
+        public ReturnStatusType Install(bool runAsync, List<CustomerVisibleFeature> features)
+        {
+            return RunStep(runAsync, StatusEventType.INSTALL,
+                           () => InstallStaged(features ?? m_featuresSelected, StatusEventType.INSTALL, percent => m_installPercent = percent));
+        }
+
+        public ReturnStatusType Uninstall(bool runAsync)
+        {
+            return RunStep(runAsync, StatusEventType.UNINSTALL, () =>
+            {
+                string recordFile = Path.Combine(m_installFolder, c_installRecordFile);
+                if (!File.Exists(recordFile))
+                {
+                    throw new InvalidOperationException("Nothing is installed.");
+                }
+                List<CustomerVisibleFeature> features = ReadProductInfo(recordFile).Features;
+                List<string> folders = features.Select(f => Path.Combine(m_installFolder, f.MediaFolder)).Where(Directory.Exists).ToList();
+                List<string> files = folders.SelectMany(folder => Directory.GetFiles(folder, "*", SearchOption.AllDirectories)).ToList();
+                m_uninstallPercent = 0;
+                for (int i = 0; i < files.Count; i++)
+                {
+                    File.Delete(files[i]);
+                    m_uninstallPercent = (i + 1) * 100 / files.Count;
+                    RaiseStatus(StatusEventType.UNINSTALL, "Removed " + files[i]);
+                }
+                folders.ForEach(folder => Directory.Delete(folder, true));
+                File.Delete(recordFile);
+                m_uninstallPercent = 100;
+                m_isRebootNeeded = m_isRebootNeeded || features.Any(f => f.IsRebootNeeded);
+                return ReturnStatusType.FinishedSuccess;
+            });
+        }
+
+        public long DataTransfered { get { return Interlocked.Read(ref m_dataTransfered); } }
+        public int PrepareToInstallPercentComplete { get { return m_prepareToInstallPercent; } }
+        public int InstallPercentComplete { get { return m_installPercent; } }
+        public int UninstallPercentComplete { get { return m_uninstallPercent; } }
 
         //
-        // Plug and Play
+        // Plug and Play: printers on the USB stand-in (stubs/)
         //
         public event EventHandler PnPConnectStart;
         public event EventHandler PnPConnectComplete;
         public event EventHandler PnPDisconnect;
 
-        public ReturnStatusType SuppressPnPEvents() { throw new NotSupportedException(); }
-        public ReturnStatusType UnSuppressPnPEvents() { throw new NotSupportedException(); }
-        public ReturnStatusType ListenForPnPEvents() { throw new NotSupportedException(); }
-        public ReturnStatusType StopListeningForPnPEvents() { throw new NotSupportedException(); }
-        public int PnPPercentComplete { get { throw new NotSupportedException(); } }
+        public ReturnStatusType SuppressPnPEvents()
+        {
+            m_isPnPSuppressed = true;
+            return ReturnStatusType.FinishedSuccess;
+        }
+
+        public ReturnStatusType UnSuppressPnPEvents()
+        {
+            m_isPnPSuppressed = false;
+            return ReturnStatusType.FinishedSuccess;
+        }
+
+        public ReturnStatusType ListenForPnPEvents()
+        {
+            if (!m_isInitialized)
+            {
+                return ReturnStatusType.NotInitialized;
+            }
+            if (m_usbBus == null)
+            {
+                m_usbBus = new UsbBusStandIn(m_standInFolder);
+                m_usbBus.PrinterPluggedIn += OnPrinterPluggedIn;
+                m_usbBus.PrinterUnplugged += OnPrinterUnplugged;
+            }
+            m_usbBus.Start();
+            return ReturnStatusType.FinishedSuccess;
+        }
+
+        // Only signals the stand-in to stop: it does not wait for a connect in progress
+        public ReturnStatusType StopListeningForPnPEvents()
+        {
+            if (m_usbBus != null)
+            {
+                m_usbBus.Stop();
+            }
+            return ReturnStatusType.FinishedSuccess;
+        }
+
+        public int PnPPercentComplete { get { return m_pnpPercent; } }
+
+        // A printer plugged in: the prepared features are installed for it
+        private void OnPrinterPluggedIn(string device)
+        {
+            if (m_isPnPSuppressed)
+            {
+                return;
+            }
+            m_pnpDevice = device;
+            m_pnpPercent = 0;
+            RaiseCompletion(StatusEventType.PNPCONNECTSTART, ReturnStatusType.InProgress, device);
+            RunToCompletion(StatusEventType.PNPCONNECTCOMPLETE,
+                            () => InstallStaged(m_featuresSelected, StatusEventType.PNPCONNECTCOMPLETE, percent => m_pnpPercent = percent));
+        }
+
+        private void OnPrinterUnplugged(string device)
+        {
+            if (m_isPnPSuppressed || device != m_pnpDevice)
+            {
+                return;
+            }
+            m_pnpDevice = null;
+            RaiseCompletion(StatusEventType.PNPDISCONNECT, ReturnStatusType.FinishedSuccess, device);
+        }
 
         //
         // Network
@@ -197,6 +305,120 @@ namespace IXVEVO.InstallManager.CSI
             if (!m_isInitialized)
             {
                 throw new InvalidOperationException("The install manager is not initialized: call Initialize first.");
+            }
+        }
+
+        //
+        // Steps: runAsync runs the step on a background thread and answers InProgress;
+        // else it runs here and answers the final status. Every run ends in its completion event.
+        //
+        private ReturnStatusType RunStep(bool runAsync, StatusEventType eventType, Func<ReturnStatusType> step)
+        {
+            if (!m_isInitialized)
+            {
+                RaiseCompletion(eventType, ReturnStatusType.NotInitialized, "The install manager is not initialized.");
+                return ReturnStatusType.NotInitialized;
+            }
+            if (!runAsync)
+            {
+                return RunToCompletion(eventType, step);
+            }
+            new Thread(() => RunToCompletion(eventType, step)) { IsBackground = true }.Start();
+            return ReturnStatusType.InProgress;
+        }
+
+        private ReturnStatusType RunToCompletion(StatusEventType eventType, Func<ReturnStatusType> step)
+        {
+            ReturnStatusType status;
+            string message = "";
+            try
+            {
+                status = step();
+            }
+            catch (Exception ex)
+            {
+                m_logger.LogVerbose(eventType + " failed: " + ex.Message, LogCat.LOGCAT_INSTALLMANAGER, LogVerb.LOGVERB_ERROR);
+                status = ReturnStatusType.FinishedFailure;
+                message = ex.Message;
+            }
+            RaiseCompletion(eventType, status, message);
+            return status;
+        }
+
+        // Copies the features' staged files into the install folder, then records them and empties staging
+        private ReturnStatusType InstallStaged(List<CustomerVisibleFeature> features, StatusEventType eventType, Action<int> setPercent)
+        {
+            CopyFeatures(RequireSelection(features), m_stagingFolder, m_installFolder, eventType, setPercent);
+            string recordFile = Path.Combine(m_installFolder, c_installRecordFile);
+            List<CustomerVisibleFeature> installed = File.Exists(recordFile) ? ReadProductInfo(recordFile).Features : new List<CustomerVisibleFeature>();
+            installed.AddRange(features.Where(f => !installed.Any(i => i.Name == f.Name)));
+            using (FileStream stream = File.Create(recordFile))
+            {
+                ProductInfo record = new ProductInfo { Title = m_productInfo.Title, Version = m_productInfo.Version, Features = installed };
+                new XmlSerializer(typeof(ProductInfo)).Serialize(stream, record);
+            }
+            Directory.Delete(m_stagingFolder, true);
+            m_isRebootNeeded = m_isRebootNeeded || features.Any(f => f.IsRebootNeeded);
+            return ReturnStatusType.FinishedSuccess;
+        }
+
+        // Copies the features' folders, a status event per file, DataTransfered and the percent by bytes
+        private void CopyFeatures(List<CustomerVisibleFeature> features, string fromRoot, string toRoot, StatusEventType eventType, Action<int> setPercent)
+        {
+            List<string> files = features.SelectMany(f => Directory.GetFiles(Path.Combine(fromRoot, f.MediaFolder), "*", SearchOption.AllDirectories)).ToList();
+            long total = files.Sum(file => new FileInfo(file).Length);
+            long done = 0;
+            Interlocked.Exchange(ref m_dataTransfered, 0);
+            setPercent(0);
+            foreach (string file in files)
+            {
+                string relative = file.Substring(fromRoot.Length).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                string target = Path.Combine(toRoot, relative);
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target, true);
+                done += new FileInfo(file).Length;
+                Interlocked.Exchange(ref m_dataTransfered, done);
+                setPercent(total == 0 ? 100 : (int)(done * 100 / total));
+                RaiseStatus(eventType, "Copied " + relative);
+            }
+            setPercent(100);
+        }
+
+        private static List<CustomerVisibleFeature> RequireSelection(List<CustomerVisibleFeature> features)
+        {
+            if (features.Count == 0)
+            {
+                throw new InvalidOperationException("No features are selected.");
+            }
+            return features;
+        }
+
+        // Events are raised holding no lock: the window's handlers marshal to its UI thread synchronously
+        private void RaiseStatus(StatusEventType eventType, string message)
+        {
+            EventHandler handler = StatusEvent;
+            if (handler != null)
+            {
+                handler(this, new StatusEventData(eventType, message));
+            }
+        }
+
+        private void RaiseCompletion(StatusEventType eventType, ReturnStatusType status, string message)
+        {
+            EventHandler handler = null;
+            switch (eventType)
+            {
+                case StatusEventType.PREPARE_TO_INSTALL: handler = PrepareToInstallComplete; break;
+                case StatusEventType.INSTALL: handler = InstallComplete; break;
+                case StatusEventType.UNINSTALL: handler = UninstallComplete; break;
+                case StatusEventType.PNPCONNECTSTART: handler = PnPConnectStart; break;
+                case StatusEventType.PNPCONNECTCOMPLETE: handler = PnPConnectComplete; break;
+                case StatusEventType.PNPDISCONNECT: handler = PnPDisconnect; break;
+                case StatusEventType.NETWORKDISCOVERYCOMPLETE: handler = NetworkDeviceDiscoveryComplete; break;
+            }
+            if (handler != null)
+            {
+                handler(this, new CompletionEventData(eventType, status, message));
             }
         }
 
