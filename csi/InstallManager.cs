@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
 using System.Threading;
 using System.Xml.Serialization;
 using IXVEVO.CommonTypes.CSI;
@@ -41,6 +42,12 @@ namespace IXVEVO.InstallManager.CSI
         private volatile bool m_isPnPSuppressed;
         private UsbBusStandIn m_usbBus;
         private string m_pnpDevice;
+        private readonly NetworkStandIn m_network;
+        private volatile bool m_stopNetworkDiscovery;
+        private volatile bool m_isNetworkDeviceDiscoveryDone;
+        private volatile int m_networkDiscoveryPercent;
+        private volatile List<Installer_NetworkPrinter> m_discoveredDevices = new List<Installer_NetworkPrinter>();
+        private Installer_NetworkPrinterPort m_currentNetworkPrinterPort;
 
         //
         // Constructor: the media folder holds Product.xml and the features' folders,
@@ -53,6 +60,7 @@ namespace IXVEVO.InstallManager.CSI
             m_stagingFolder = stagingFolder;
             m_installFolder = installFolder;
             m_standInFolder = standInFolder;
+            m_network = new NetworkStandIn(standInFolder);
         }
 
         //
@@ -277,20 +285,84 @@ namespace IXVEVO.InstallManager.CSI
         }
 
         //
-        // Network
+        // Network: printers on the network stand-in (stubs/)
         //
         public event EventHandler NetworkDeviceDiscoveryComplete;
 
-        public bool IsFireWallEnabled { get { throw new NotSupportedException(); } }
-        public bool IsIPv4Available { get { throw new NotSupportedException(); } }
-        public bool IsIPv6Available { get { throw new NotSupportedException(); } }
-        public bool IsNetworkDeviceDiscoveryDone { get { throw new NotSupportedException(); } }
-        public ReturnStatusType StartNetworkDeviceDiscovery(string searchString, string inputString, DeviceDiscoveryType discoveryType) { throw new NotSupportedException(); }
-        public ReturnStatusType StopNetworkDeviceDiscovery() { throw new NotSupportedException(); }
-        public int NetworkDeviceDiscoveryPercentComplete { get { throw new NotSupportedException(); } }
-        public List<Installer_NetworkPrinter> GetDiscoveredNetworkDevices() { throw new NotSupportedException(); }
-        public ReturnStatusType BuildNetworkPrintPath(Installer_NetworkPrinter printer) { throw new NotSupportedException(); }
-        public Installer_NetworkPrinterPort CurrentNetworkPrinterPort { get { throw new NotSupportedException(); } }
+        public bool IsFireWallEnabled { get { return m_network.IsFireWallEnabled; } }
+        public bool IsIPv4Available { get { return Socket.OSSupportsIPv4; } }
+        public bool IsIPv6Available { get { return Socket.OSSupportsIPv6; } }
+        public bool IsNetworkDeviceDiscoveryDone { get { return m_isNetworkDeviceDiscoveryDone; } }
+        public int NetworkDeviceDiscoveryPercentComplete { get { return m_networkDiscoveryPercent; } }
+        public Installer_NetworkPrinterPort CurrentNetworkPrinterPort { get { return m_currentNetworkPrinterPort; } }
+
+        // Searches the network stand-in's printers in the background; the completion event ends every start
+        public ReturnStatusType StartNetworkDeviceDiscovery(string searchString, string inputString, DeviceDiscoveryType discoveryType)
+        {
+            m_stopNetworkDiscovery = false;
+            m_isNetworkDeviceDiscoveryDone = false;
+            m_networkDiscoveryPercent = 0;
+            new Thread(() => RunToCompletion(StatusEventType.NETWORKDISCOVERYCOMPLETE, () => DiscoverNetworkDevices(searchString, inputString, discoveryType))) { IsBackground = true }.Start();
+            return ReturnStatusType.InProgress;
+        }
+
+        // Only signals: the running discovery ends after the printer it is on
+        public ReturnStatusType StopNetworkDeviceDiscovery()
+        {
+            m_stopNetworkDiscovery = true;
+            return ReturnStatusType.FinishedSuccess;
+        }
+
+        public List<Installer_NetworkPrinter> GetDiscoveredNetworkDevices()
+        {
+            return m_discoveredDevices;
+        }
+
+        public ReturnStatusType BuildNetworkPrintPath(Installer_NetworkPrinter printer)
+        {
+            string address = string.IsNullOrEmpty(printer.IPv4Address) ? printer.HostName : printer.IPv4Address;
+            m_currentNetworkPrinterPort = new Installer_NetworkPrinterPort { PortName = "IP_" + address };
+            return ReturnStatusType.FinishedSuccess;
+        }
+
+        private ReturnStatusType DiscoverNetworkDevices(string searchString, string inputString, DeviceDiscoveryType discoveryType)
+        {
+            List<Installer_NetworkPrinter> printers = m_network.Printers();
+            List<Installer_NetworkPrinter> found = new List<Installer_NetworkPrinter>();
+            for (int i = 0; i < printers.Count && !m_stopNetworkDiscovery; i++)
+            {
+                if (IsMatch(printers[i], searchString, inputString, discoveryType))
+                {
+                    found.Add(printers[i]);
+                }
+                m_networkDiscoveryPercent = (i + 1) * 100 / printers.Count;
+                RaiseStatus(StatusEventType.NETWORKDISCOVERYCOMPLETE, "Searched " + printers[i].Model + " " + printers[i].HostName);
+            }
+            if (!m_stopNetworkDiscovery)
+            {
+                m_networkDiscoveryPercent = 100;
+            }
+            m_discoveredDevices = found;
+            m_isNetworkDeviceDiscoveryDone = true;
+            return ReturnStatusType.FinishedSuccess;
+        }
+
+        private static bool IsMatch(Installer_NetworkPrinter printer, string searchString, string inputString, DeviceDiscoveryType discoveryType)
+        {
+            switch (discoveryType)
+            {
+                case DeviceDiscoveryType.DISCOVERYTYPE_IPADDRESS_IPV4:
+                    return string.Equals(printer.IPv4Address, inputString, StringComparison.OrdinalIgnoreCase);
+                case DeviceDiscoveryType.DISCOVERYTYPE_IPADDRESS_IPV6:
+                    return string.Equals(printer.IPv6Address, inputString, StringComparison.OrdinalIgnoreCase);
+                case DeviceDiscoveryType.DISCOVERYTYPE_HOSTNAME:
+                    return string.Equals(printer.HostName, inputString, StringComparison.OrdinalIgnoreCase);
+                case DeviceDiscoveryType.DISCOVERYTYPE_HARDWAREADDRESS:
+                    return string.Equals(printer.HardwareAddress, inputString, StringComparison.OrdinalIgnoreCase);
+                default:
+                    return printer.Model.Contains(searchString ?? "");
+            }
+        }
 
         //
         // Helpers
