@@ -71,8 +71,7 @@ namespace IXVEVO.InstallManager.CSI
             try
             {
                 m_productInfo = ReadProductInfo(Path.Combine(m_mediaFolder, c_productFile));
-                string recordFile = Path.Combine(m_installFolder, c_installRecordFile);
-                ProductInfo installed = File.Exists(recordFile) ? ReadProductInfo(recordFile) : null;
+                ProductInfo installed = ReadInstallRecord();
                 m_isUninstall = installed != null && installed.Version == m_productInfo.Version;
                 m_isUpgrade = installed != null && installed.Version != m_productInfo.Version;
                 m_isReLaunch = Directory.Exists(m_stagingFolder) && Directory.EnumerateFileSystemEntries(m_stagingFolder).Any();
@@ -185,12 +184,12 @@ namespace IXVEVO.InstallManager.CSI
         {
             return RunStep(runAsync, StatusEventType.UNINSTALL, () =>
             {
-                string recordFile = Path.Combine(m_installFolder, c_installRecordFile);
-                if (!File.Exists(recordFile))
+                ProductInfo record = ReadInstallRecord();
+                if (record == null)
                 {
                     throw new InvalidOperationException("Nothing is installed.");
                 }
-                List<CustomerVisibleFeature> features = ReadProductInfo(recordFile).Features;
+                List<CustomerVisibleFeature> features = record.Features;
                 List<string> folders = features.Select(f => Path.Combine(m_installFolder, f.MediaFolder)).Where(Directory.Exists).ToList();
                 List<string> files = folders.SelectMany(folder => Directory.GetFiles(folder, "*", SearchOption.AllDirectories)).ToList();
                 m_uninstallPercent = 0;
@@ -201,7 +200,7 @@ namespace IXVEVO.InstallManager.CSI
                     RaiseStatus(StatusEventType.UNINSTALL, "Removed " + files[i]);
                 }
                 folders.ForEach(folder => Directory.Delete(folder, true));
-                File.Delete(recordFile);
+                File.Delete(InstallRecordFile);
                 m_uninstallPercent = 100;
                 m_isRebootNeeded = m_isRebootNeeded || features.Any(f => f.IsRebootNeeded);
                 return ReturnStatusType.FinishedSuccess;
@@ -421,10 +420,10 @@ namespace IXVEVO.InstallManager.CSI
         private ReturnStatusType InstallStaged(List<CustomerVisibleFeature> features, StatusEventType eventType, Action<int> setPercent)
         {
             CopyFeatures(RequireSelection(features), m_stagingFolder, m_installFolder, eventType, setPercent);
-            string recordFile = Path.Combine(m_installFolder, c_installRecordFile);
-            List<CustomerVisibleFeature> installed = File.Exists(recordFile) ? ReadProductInfo(recordFile).Features : new List<CustomerVisibleFeature>();
+            ProductInfo previous = ReadInstallRecord();
+            List<CustomerVisibleFeature> installed = previous != null ? previous.Features : new List<CustomerVisibleFeature>();
             installed.AddRange(features.Where(f => !installed.Any(i => i.Name == f.Name)));
-            using (FileStream stream = File.Create(recordFile))
+            using (FileStream stream = File.Create(InstallRecordFile))
             {
                 ProductInfo record = new ProductInfo { Title = m_productInfo.Title, Version = m_productInfo.Version, Features = installed };
                 new XmlSerializer(typeof(ProductInfo)).Serialize(stream, record);
@@ -492,6 +491,17 @@ namespace IXVEVO.InstallManager.CSI
             {
                 handler(this, new CompletionEventData(eventType, status, message));
             }
+        }
+
+        // The install record: a copy of the installed ProductInfo, listing the installed features
+        private string InstallRecordFile
+        {
+            get { return Path.Combine(m_installFolder, c_installRecordFile); }
+        }
+
+        private ProductInfo ReadInstallRecord()
+        {
+            return File.Exists(InstallRecordFile) ? ReadProductInfo(InstallRecordFile) : null;
         }
 
         private static ProductInfo ReadProductInfo(string file)
