@@ -54,8 +54,9 @@ namespace CSI.Tests
         public void BuildNetworkPrintPath_NamesThePortFromTheIPv4AddressElseTheHostName()
         {
             var manager = m_folders.NewManager();
+            var log = new EventLog(manager);
             manager.StartNetworkDeviceDiscovery("", "", DeviceDiscoveryType.DISCOVERYTYPE_ALL);
-            new EventLog(manager).Until(StatusEventType.NETWORKDISCOVERYCOMPLETE);
+            log.Until(StatusEventType.NETWORKDISCOVERYCOMPLETE);
             var printers = manager.GetDiscoveredNetworkDevices();
 
             manager.BuildNetworkPrintPath(printers[0]);
