@@ -35,7 +35,7 @@ namespace UserInterface_Test_WPF
 
         List<CustomerVisibleFeature> m_recommendedFeatureList;
         List<CustomerVisibleFeature> m_minimumFeatureList;
-        List<CustomerVisibleFeature> m_featuresToInstallList;
+        List<CustomerVisibleFeature> m_featuresToInstallList = new List<CustomerVisibleFeature>();
         List<Installer_NetworkPrinter> m_discoveredDevices;
 
         //
@@ -424,8 +424,8 @@ namespace UserInterface_Test_WPF
             UpdateLastClicked(sender);
 
             TextBox_ReturnStatus.Clear();
-            // The button stays off until the completion event turns it back on. If
-            // PrepareToInstall throws first, it is never turned back on.
+            // The button stays off until the completion event turns it back on, or until
+            // PrepareToInstall throws.
             Button_PrepareToInstall.IsEnabled = false;
             try
             {
@@ -441,6 +441,9 @@ namespace UserInterface_Test_WPF
             catch (Exception ex)
             {
                 TextBox_ReturnStatus.Text = ex.Message;
+                UnSubscribeToInstMgrPrepareToInstallEvents();
+                StopUpdateTimer();
+                Button_PrepareToInstall.IsEnabled = true;
             }
         }
 
@@ -478,7 +481,8 @@ namespace UserInterface_Test_WPF
             
             TextBox_ReturnStatus.Clear();
 
-            // Both PnP buttons stay off until a connect-complete event turns them back on.
+            // Both PnP buttons stay off until a connect-complete event turns them back on, or
+            // until ListenForPnPEvents throws.
             Button_ListenForPnPEvents.IsEnabled = false;
             Button_StopListeningForPnPEvents.IsEnabled = false;
             try
@@ -492,6 +496,9 @@ namespace UserInterface_Test_WPF
             catch (Exception ex)
             {
                 TextBox_ReturnStatus.Text = ex.Message;
+                UnSubscribeToPnPConnectEvents();
+                Button_ListenForPnPEvents.IsEnabled = true;
+                Button_StopListeningForPnPEvents.IsEnabled = true;
             }
         }
 
@@ -513,14 +520,15 @@ namespace UserInterface_Test_WPF
                 // Start update timer to feed status to UI...
                 StartInstallUpdateTimer();
 
-                // If this throws, the button stays off and the subscriptions and timer stay active
-                // until an install completion event arrives.
                 ReturnStatusType returnStatus = m_installManager.Install(true, null);
                 TextBox_ReturnStatus.Text = returnStatus.ToString();
             }
             catch (Exception ex)
             {
                 TextBox_ReturnStatus.Text = ex.Message;
+                UnSubscribeToInstMgrInstallEvents();
+                StopUpdateTimer();
+                Button_Install.IsEnabled = true;
             }
         }
 
@@ -595,6 +603,8 @@ namespace UserInterface_Test_WPF
             catch (Exception ex)
             {
                 TextBox_ReturnStatus.Text = ex.Message;
+                UnSubscribeToInstMgrUninstallEvents();
+                Button_Uninstall.IsEnabled = true;
             }
         }
 
@@ -964,12 +974,9 @@ namespace UserInterface_Test_WPF
         /// <param name="sender"></param>
         private void UpdateLastClicked(object sender)
         {
-            string s = sender.ToString();
-            // The text after "Button:" plus one more character is kept, so
-            // "System.Windows.Controls.Button: Install" shows as "Install". A radio button's
-            // ToString has no "Button:", so IndexOf returns -1 and the cut starts at index 7 of
-            // the whole string.
-            TextBox_LastClicked.Text = s.Substring(s.IndexOf("Button:") + 8);
+            // The control's content, so a button shows as "Install" and a radio button as
+            // "Recommended".
+            TextBox_LastClicked.Text = ((ContentControl)sender).Content.ToString();
 
             // Development/debugging...
             m_logger.LogVerbose("Button click:  " + TextBox_LastClicked.Text, LogCat.LOGCAT_UI, LogVerb.LOGVERB_FUNCTION);
@@ -1336,6 +1343,7 @@ namespace UserInterface_Test_WPF
         //
         private void StartPrepareToInstallUpdateTimer()
         {
+            StopUpdateTimer();
             m_logger.LogVerbose("Timer Started:  PrepareToInstall...", LogCat.LOGCAT_UI, LogVerb.LOGVERB_FUNCTION);
             // The timer is created without a due time, so it does not fire until Change sets it.
             // It then fires first after 250 ms and every 250 ms after that, on a thread-pool
@@ -1348,6 +1356,7 @@ namespace UserInterface_Test_WPF
         //
         private void StartInstallUpdateTimer()
         {
+            StopUpdateTimer();
             m_logger.LogVerbose("Timer Started:  Install...", LogCat.LOGCAT_UI, LogVerb.LOGVERB_FUNCTION);
             m_updateTimer = new System.Threading.Timer(new TimerCallback(UpdateInstall_DataCopied));
             m_updateTimer.Change(250, 250);
@@ -1355,6 +1364,7 @@ namespace UserInterface_Test_WPF
 
         private void StartPnPUpdateTimer()
         {
+            StopUpdateTimer();
             m_logger.LogVerbose("Timer Started:  Install...", LogCat.LOGCAT_UI, LogVerb.LOGVERB_FUNCTION);
             m_updateTimer = new System.Threading.Timer(new TimerCallback(UpdatePnP_DataCopied));
             m_updateTimer.Change(250, 250);
@@ -1362,6 +1372,7 @@ namespace UserInterface_Test_WPF
 
         private void StartNetworkUpdateTimer()
         {
+            StopUpdateTimer();
             m_logger.LogVerbose("Timer Started:  Install...", LogCat.LOGCAT_UI, LogVerb.LOGVERB_FUNCTION);
             m_updateTimer = new System.Threading.Timer(new TimerCallback(UpdateNetwork_DataCopied));
             m_updateTimer.Change(250, 250);
@@ -1372,11 +1383,12 @@ namespace UserInterface_Test_WPF
         private void StopUpdateTimer()
         {
             m_logger.LogVerbose("Timer Stopped...", LogCat.LOGCAT_UI, LogVerb.LOGVERB_FUNCTION);
-            // Only the most recently started timer is held in m_updateTimer. If two operations
-            // overlap, the earlier timer is no longer referenced here and keeps ticking until it
-            // is collected. If no timer was ever started, Dispose on null throws, and that
-            // exception escapes into the completion event handler.
-            m_updateTimer.Dispose();
+            // Only the most recently started timer is held in m_updateTimer: starting a timer
+            // stops the one before it. No timer may have been started yet.
+            if (m_updateTimer != null)
+            {
+                m_updateTimer.Dispose();
+            }
         }
 
 
