@@ -1105,7 +1105,7 @@ namespace UserInterface_Test_WPF
         {
             // This is a direct cast, so anything other than StatusEventData throws
             // InvalidCastException on the manager's thread.
-            StatusEventData eventData = (IXVEVO.CommonTools.CSI.StatusEventData)eArgs;
+            StatusEventData eventData = (StatusEventData)eArgs;
             // This runs on the raising thread without a lock, so events raised at the same moment
             // from different threads can lose an increment.
             m_eventCount++;
@@ -1117,7 +1117,7 @@ namespace UserInterface_Test_WPF
         //
         private void OnInstMgr_CompleteEvent(object sender, EventArgs eArgs)
         {
-            CompletionEventData eventData = (IXVEVO.CommonTools.CSI.CompletionEventData)eArgs;
+            CompletionEventData eventData = (CompletionEventData)eArgs;
             m_eventCount++;
             switch (eventData.EventType)
             {
