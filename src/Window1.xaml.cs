@@ -381,10 +381,7 @@ namespace UserInterface_Test_WPF
             TextBox_ReturnStatus.Clear();
             try
             {
-                List<CustomerVisibleFeature> installFeatures = new List<CustomerVisibleFeature>();
-                // The list created just above is replaced at once by the manager's list. Only that
-                // returned list is shown.
-                installFeatures = m_installManager.InstallFeaturesSelected;
+                List<CustomerVisibleFeature> installFeatures = m_installManager.InstallFeaturesSelected;
                 StringBuilder iFeats = new StringBuilder();
 
                 if (installFeatures != null)
@@ -573,7 +570,7 @@ namespace UserInterface_Test_WPF
             TextBox_ReturnStatus.Clear();
             try
             {
-                TextBox_GetPrinterPort.Text = m_installManager.CurrentNetworkPrinterPort.PortName.ToString();
+                TextBox_GetPrinterPort.Text = m_installManager.CurrentNetworkPrinterPort.PortName;
             }
             catch (Exception ex)
             {
