@@ -1171,7 +1171,7 @@ namespace UserInterface_Test_WPF
         //
         private void UpdateStatusEventInfo(StatusEventData eventData, bool invoked)
         {
-            System.Action updGetNetStatus = delegate()
+            System.Action updateUI = delegate()
             {
                 // The true argument selects the StatusEventData overload of ToString. The text is
                 // appended to the end, so the box grows until Clear or Reset is pressed.
@@ -1218,7 +1218,7 @@ namespace UserInterface_Test_WPF
                 // touched on their own dispatcher thread, so the update is marshalled there
                 // synchronously. If the window is closing, the failure is logged and not rethrown
                 // into the manager.
-                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, updGetNetStatus);
+                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, updateUI);
             }
             catch (System.Exception ex)
             {
@@ -1239,14 +1239,14 @@ namespace UserInterface_Test_WPF
         /// <param name="p_state"></param>
         private void UpdatePrepareToInstall_DataCopied(object p_state)
         {
-            System.Action updGetNetStatus = delegate()
+            System.Action updateUI = delegate()
             {
                 TextBox_PrepareToInstall_DataCopiedValue.Content = m_installManager.DataTransfered;
             };
 
             try
             {
-                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, updGetNetStatus);
+                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, updateUI);
             }
             catch (System.Exception ex)
             {
@@ -1260,14 +1260,14 @@ namespace UserInterface_Test_WPF
         /// <param name="p_state"></param>
         private void UpdateInstall_DataCopied(object p_state)
         {
-            System.Action updGetNetStatus = delegate()
+            System.Action updateUI = delegate()
             {
                 TextBox_Install_DataCopiedValue.Content = m_installManager.DataTransfered;
             };
 
             try
             {
-                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, updGetNetStatus);
+                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, updateUI);
             }
             catch (System.Exception ex)
             {
@@ -1280,14 +1280,14 @@ namespace UserInterface_Test_WPF
         //
         private void UpdatePnP_DataCopied(object p_state)
         {
-            System.Action updGetNetStatus = delegate()
+            System.Action updateUI = delegate()
             {
                 TextBox_PnP_DataCopiedValue.Content = m_installManager.DataTransfered;
             };
 
             try
             {
-                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, updGetNetStatus);
+                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, updateUI);
             }
             catch (System.Exception ex)
             {
@@ -1299,14 +1299,14 @@ namespace UserInterface_Test_WPF
         //
         private void UpdateNetwork_DataCopied(object p_state)
         {
-            System.Action updGetNetStatus = delegate()
+            System.Action updateUI = delegate()
             {
                 ProgressBar_NetworkDiscovery.Value = m_installManager.NetworkDeviceDiscoveryPercentComplete;
             };
 
             try
             {
-                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, updGetNetStatus);
+                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, updateUI);
             }
             catch (System.Exception ex)
             {
@@ -1316,7 +1316,7 @@ namespace UserInterface_Test_WPF
         // To clear DataCopied Values...
         private void Clear_DataCopied()
         {
-            System.Action updGetNetStatus = delegate()
+            System.Action updateUI = delegate()
             {
                 TextBox_PrepareToInstall_DataCopiedValue.Content = "0";
                 TextBox_PnP_DataCopiedValue.Content = "0";
@@ -1328,7 +1328,7 @@ namespace UserInterface_Test_WPF
 
             try
             {
-                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, updGetNetStatus);
+                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, updateUI);
             }
             catch (System.Exception ex)
             {
@@ -1394,7 +1394,7 @@ namespace UserInterface_Test_WPF
         //
         private void UpdateCompletionEventInfo(CompletionEventData eventData, bool invoked)
         {
-            System.Action updGetNetStatus = delegate()
+            System.Action updateUI = delegate()
             {
                 TextBox_StatusEvents.Text += eventData.ToString();
 
@@ -1434,7 +1434,7 @@ namespace UserInterface_Test_WPF
 
             try
             {
-                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, updGetNetStatus);
+                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, updateUI);
             }
             catch (System.Exception ex)
             {
